@@ -608,7 +608,7 @@ private float PosFromTop = -60f;
 
     public static int GetStudyDays(DateTime dt, int boxId)
     {
-        var ts = Global.MemoryerNow.Date - dt.Date;
+        var ts = Global.BelvotoNow.Date - dt.Date;
 
         switch (boxId)
         {

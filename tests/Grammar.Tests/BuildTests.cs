@@ -1,0 +1,65 @@
+using System.IO;
+using Assets.SimpleZip;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class BuildTests
+{
+    [Fact]
+    public void ZipRoundTripAndTheExampleScene()
+    {
+        string text = "Ramón Rodríguez " + new string('a', 200);
+        string compressed = Zip.CompressToString(text);
+        Assert.True(compressed.Length < text.Length);
+        Assert.Equal(text, Zip.Decompress(compressed));
+        Assert.Throws<System.FormatException>(() => Zip.Decompress("not base64!"));
+
+        Player.Setup(Path.GetTempPath());
+        Player.Open("Example");
+        string shown = Engine.Find("Text").GetComponent<Text>().text;
+        Assert.StartsWith("Plain text: El perro de San Roque", shown);
+        string[] parts = shown.Split("\n\n");
+        Assert.Equal(parts[0].Substring("Plain text: ".Length), Zip.Decompress(parts[1].Substring("Compressed: ".Length)));
+        Assert.Equal(parts[0].Substring("Plain text: ".Length), parts[2].Substring("Decompressed: ".Length));
+    }
+
+    [Fact]
+    public void JsonStrForms()
+    {
+        var json = new JSONStr();
+        Assert.Equal("{}", json.ToString());
+        Assert.Equal("", json.ToUrlPar());
+        json.Add("act", "login");
+        json.Add("name", "a");
+        Assert.Equal("{\"act\":\"login\",\"name\":\"a\"}", json.ToString());
+        json.Add("name", "b");
+        Assert.Equal("act=login&name=b", json.ToUrlPar());
+        Assert.Equal("b", JSON.Parse(json.ToString())["name"].Value);
+        Assert.Equal(2, json.Count);
+    }
+
+    [Fact]
+    public void KnowTreeTabsAndIntro()
+    {
+        Player.Setup(Path.GetTempPath());
+        Player.Open("KnowTree");
+        Assert.False(Engine.Find("bWordPage").GetComponent<Button>().interactable);
+        Player.Execute("tap bSenPage");
+        Assert.True(Engine.Find("pSen").activeSelf);
+        Assert.False(Engine.Find("pWord").activeSelf);
+        Assert.False(Engine.Find("bSenPage").GetComponent<Button>().interactable);
+        Assert.True(Engine.Find("bWordPage").GetComponent<Button>().interactable);
+        Assert.Contains("does not act", Player.Execute("tap bSenPage"));
+        Player.Execute("tap bSpellPage");
+        Assert.False(Engine.Find("pSen").activeSelf);
+        Assert.True(Engine.Find("bSenPage").GetComponent<Button>().interactable);
+        Player.Execute("tap bWord4");
+        Assert.True(Engine.Find("pIntro").activeSelf);
+        Player.Execute("tap bIntroOk");
+        Assert.False(Engine.Find("pIntro").activeSelf);
+    }
+}
