@@ -16,6 +16,7 @@ public static class Player
         Engine.Scripts = typeof(Global).Assembly;
         Engine.PersistentDataPath = persistentDataPath;
         Engine.QuitRequested = false;
+        Engine.RegisterScene("Login", typeof(Init), typeof(Login), typeof(LoginLightAnima));
     }
 
     /// <summary>Loads a scene and runs it until it has started.</summary>
