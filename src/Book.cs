@@ -103,6 +103,12 @@ public class Book : MonoBehaviour {
 
 		bJunior.onClick.AddListener (OnJuniorClick);
 		bSenior.onClick.AddListener (OnSeniorClick);
+		bPrimary.onClick.AddListener (OnPrimaryClick);
+		bCet4.onClick.AddListener (OnCet4Click);
+		bCet6.onClick.AddListener (OnCet6Click);
+		bToefl.onClick.AddListener (OnToeflClick);
+		bPost.onClick.AddListener (OnPostClick);
+		bIelts.onClick.AddListener (OnIeltsClick);
 
 		bFree.onClick.AddListener (OnFreeClick);
 		bInfoOk.onClick.AddListener (OnInfoOkClick);
