@@ -110,9 +110,9 @@ namespace UnityEngine
             Scene.Clear();
             coroutines.Clear();
             Tweens.Clear();
-            SceneName = name;
             if (!scenes.TryGetValue(name, out Type[] types))
                 types = Scripts.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)).ToArray();
+            SceneName = scenes.Keys.FirstOrDefault(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase)) ?? types.FirstOrDefault()?.Name ?? name;
             if (types.Length == 0) Out.WriteLine("Scene " + name + " has no script: it is empty");
             foreach (MonoBehaviour script in types.Select(Build).ToArray()) Call(script, "Awake");
         }

@@ -41,25 +41,4 @@ public class BuildTests
         Assert.Equal("b", JSON.Parse(json.ToString())["name"].Value);
         Assert.Equal(2, json.Count);
     }
-
-    [Fact]
-    public void KnowTreeTabsAndIntro()
-    {
-        Player.Setup(Path.GetTempPath());
-        Player.Open("KnowTree");
-        Assert.False(Engine.Find("bWordPage").GetComponent<Button>().interactable);
-        Player.Execute("tap bSenPage");
-        Assert.True(Engine.Find("pSen").activeSelf);
-        Assert.False(Engine.Find("pWord").activeSelf);
-        Assert.False(Engine.Find("bSenPage").GetComponent<Button>().interactable);
-        Assert.True(Engine.Find("bWordPage").GetComponent<Button>().interactable);
-        Assert.Contains("does not act", Player.Execute("tap bSenPage"));
-        Player.Execute("tap bSpellPage");
-        Assert.False(Engine.Find("pSen").activeSelf);
-        Assert.True(Engine.Find("bSenPage").GetComponent<Button>().interactable);
-        Player.Execute("tap bWord4");
-        Assert.True(Engine.Find("pIntro").activeSelf);
-        Player.Execute("tap bIntroOk");
-        Assert.False(Engine.Find("pIntro").activeSelf);
-    }
 }

@@ -36,4 +36,21 @@ public class LoginTests
         Assert.Equal("网络错误，请重试", App.Text("tInfo"));
         Assert.Equal("Login", Engine.SceneName);
     }
+
+    [Fact]
+    public void LoginLightPulses()
+    {
+        App.Serve();
+        Player.Open("Login");
+        var light = App.Find("iLight").GetComponent<UnityEngine.UI.Image>();
+        float highest = 0;
+        for (int frame = 0; frame < 60; frame++)
+        {
+            Engine.Frame();
+            highest = System.Math.Max(highest, light.color.a);
+        }
+        Assert.Equal(1f, highest);
+        for (int frame = 0; frame < 60 && light.color.a > 0; frame++) Engine.Frame();
+        Assert.Equal(0f, light.color.a);
+    }
 }
