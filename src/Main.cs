@@ -1096,9 +1096,9 @@ private float PosFromTop = -60f;
 
     IEnumerator DownVideo(string videoId)
     {
-        VideoFile = new FileInfo(Application.persistentDataPath + "/video/" + videoId + ".mp4");
         WWW www = new WWW(Global.VoiceServer + videoId + ".mp4");
         yield return www;
+        VideoFile = new FileInfo(Application.persistentDataPath + "/video/" + videoId + ".mp4");
         if (www.isDone && string.IsNullOrEmpty(www.error)) CreatFile(www.bytes);
     }
 

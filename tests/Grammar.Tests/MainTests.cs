@@ -173,6 +173,15 @@ public class MainTests
         Assert.Contains("stops", App.Run("tap bVideoOk"));
         Assert.False(App.Active("pVideo"));
         Assert.Contains("opens " + Application.persistentDataPath + "/video/10102010000.mp4", App.Run("tap point2/Video1"));
+
+        // A second video opened while the first still downloads: each download keeps its own file.
+        Engine.Tap(App.Find("bVideoOk"));
+        Engine.Tap(App.Find("point0/Video1"));
+        Engine.Tap(App.Find("bVideoOk"));
+        Engine.Tap(App.Find("point3/Video1"));
+        App.Run("wait 0.1");
+        Assert.Equal("placeholder video 00000000000", File.ReadAllText(Path.Combine(Application.persistentDataPath, "video", "00000000000.mp4")).Trim());
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "video", "10102020000.mp4")));
     }
 
     [Fact]
