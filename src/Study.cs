@@ -212,7 +212,7 @@ public class Study : MonoBehaviour
                 file =new System.IO.FileInfo(Application.persistentDataPath + "/video/" + videoName + ".mp4");
                 WWW www = new WWW(Global.VoiceServer + videoName + ".mp4");
                 yield return www;
-                if (www.isDone)
+                if (www.isDone && string.IsNullOrEmpty(www.error))
                 {
                     CreatFile(www.bytes);
                 }
@@ -614,7 +614,7 @@ public class Study : MonoBehaviour
 
     /// <summary>
     /// Advances the lesson's box and saves it to the server, then reloads the book record. The
-    /// result button appears only after both requests succeed.
+    /// result button appears after both requests succeed, or at once when the save fails.
     /// </summary>
     IEnumerator SaveLesson()
     {
@@ -646,11 +646,13 @@ public class Study : MonoBehaviour
         Global.User.ValidSecToday = Convert.ToInt32(Math.Floor((double)(EndTime - StartTime)));
         Global.User.ClickTimesToday = Global.User.WrongClickToday + Global.User.RightClickToday;
         WWW www = Global.SaveLessonRecord(currentLesson);
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
+            bResult.gameObject.SetActive(true);
+            yield break;
         }
-        yield return www;
         Global.Log("SaveLessonRecord return - " + www.text);
         JSONNode JsonData = JSON.Parse(www.text.Trim());
         // Server totals are copied only when error is 0, save_status is 0 or 1, and stat_total is

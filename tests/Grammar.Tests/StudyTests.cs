@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.Json.Nodes;
@@ -7,9 +9,13 @@ using Xunit;
 public class StudyTests
 {
     /// <summary>Logs in with lesson 1001 holding just the given question, and opens Study on it.</summary>
-    static GrammarServer StudyLessonOf(int questionId)
+    static GrammarServer StudyLessonOf(int questionId, Action<JsonObject> change = null)
     {
-        GrammarServer server = App.Login(data => data.Lesson(1001)["question_list"] = new JsonArray(questionId));
+        GrammarServer server = App.Login(data =>
+        {
+            data.Lesson(1001)["question_list"] = new JsonArray(questionId);
+            change?.Invoke(data);
+        });
         App.Run("tap nbStudyStart");
         Assert.Equal("当前课本题目总数为1\n是否开始学习?", App.Text("tInfo"));
         App.Run("tap bTipOk");
@@ -82,5 +88,18 @@ public class StudyTests
         Next();
         Assert.True(App.Active("bResult"));
         Assert.Equal("2,1,1,0;", (string)server.Record(1001)["question_status"]);
+    }
+
+    [Fact]
+    public void MissingVideoIsNotCachedAndAFailedSaveStillEndsTheLesson()
+    {
+        GrammarServer server = StudyLessonOf(2, data => data["questions"][1]["point_list"] = new JsonArray(new JsonObject { ["sub_id"] = 10000, ["class_id"] = 0 }));
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "video", "10000000000.mp4")));
+
+        App.Run("tap bChoiceB");
+        server.Dispose();
+        string printed = App.Run("wait 1", "tap bNext");
+        Assert.DoesNotContain("Exception", printed);
+        Assert.True(App.Active("bResult"));
     }
 }
