@@ -217,10 +217,10 @@ public class Book : MonoBehaviour {
 
 		Global.Log ("Save Config:" + s);
 		WWW www = Global.POST (s,j);
+		yield return www;
 		if (!string.IsNullOrEmpty (www.error)) {
 			Global.Log (www.error);
 		}
-		yield return www;
 		if (www.text.Trim () == "" || www.text == null) {
 			Global.Log ("Save config error return null ");
 		} else {
@@ -241,10 +241,10 @@ public class Book : MonoBehaviour {
 
 		Global.Log ("Load Book Record:" + s);
 		www = Global.POST (s, j);
+		yield return www;
 		if (!string.IsNullOrEmpty (www.error))
 			yield break;
 
-		yield return www;
 		Global.Log ("LoadAndQuit Return:" + www.text);
 
 		if ( Global.LoadBookRecord (www.text) == -1)

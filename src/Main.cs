@@ -1247,6 +1247,7 @@ private float PosFromTop = -60f;
         strRlt.Add("pwd_new", iRetPwdNew.text);
         Global.Log("ConnectCheck:" + url);
         WWW www = Global.POST(url, strRlt);
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
@@ -1255,7 +1256,6 @@ private float PosFromTop = -60f;
             tRetPwdInfo.text = "网络错误，请重试";
             yield break;
         }
-        yield return www;
         Global.Log("ConnectCheck return - " + www.text);
         if (www.text.Trim() == "" || www.text == null)
         {
@@ -1286,11 +1286,11 @@ private float PosFromTop = -60f;
     {
         //保存配置文件
         WWW www = Global.SaveConfig();
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
-        yield return www;
 
         if (!(www.text.Trim() == "" || www.text == null))
         {
@@ -1310,12 +1310,11 @@ private float PosFromTop = -60f;
         strRlt.Add("pwd", Global.User.PassWord);
         Global.Log("WaitAndQuit Logout:" + url);
         www = Global.POST(url, strRlt);
-
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
-        yield return www;
         if (www.text.Trim() == "" || www.text == null)
         {
             Global.Log("Logout error return null ");

@@ -689,11 +689,11 @@ public class Study : MonoBehaviour
         par.Add("book", Global.User.CurrentBookId.ToString());
         Global.Log("LoadAndQuit:" + url);
         www = Global.POST(url, par);
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             yield break;
         }
-        yield return www;
         Global.Log("LoadAndQuit Return:" + www.text);
         // -1 from LoadBookRecord stops here, leaving the result button hidden.
         if (Global.LoadBookRecord(www.text) == -1)
