@@ -347,7 +347,7 @@ private float PosFromTop = -60f;
         }
         tHomeLessonAll.text = "总计" + AllLesson + "课";
         tHomeLessonComplete.text = "已掌握" + CompleteLesson + "课";
-        iHomeLessonComplete.fillAmount = 1f * CompleteLesson / AllLesson;
+        iHomeLessonComplete.fillAmount = AllLesson == 0 ? 0 : 1f * CompleteLesson / AllLesson;
 
         tBookExpire.text = "当前课本是体验课本，无期限";
         if (Global.User.UserGroup == 1)
@@ -1185,7 +1185,7 @@ private float PosFromTop = -60f;
     private void OnRetPwdOkClick()
     {
         var Reg = new System.Text.RegularExpressions.Regex("^(?=.*[A-Z])(?=.*[a-z])(?=.*\\d)[A-Za-z\\d]{8,}$");
-        var b = Reg.IsMatch(iRetPwdNew.text.Trim());
+        var b = Reg.IsMatch(iRetPwdNew.text);
         if (!b)
         {
             tRetPwdInfo.text = "密码最小8位，需同时包含大小写字母和数字，不能包含其他字符";

@@ -111,6 +111,7 @@ public class Study : MonoBehaviour
         {
             Global.Log("Study QuestionList error - num = 0!");
             Application.LoadLevel("Main");
+            return;
         }
         bQuit.onClick.AddListener(OnQuitClick);
         bQuitYes.onClick.AddListener(OnQuitYesClick);
@@ -883,14 +884,25 @@ public class Study : MonoBehaviour
         par.Add("content", WWW.EscapeURL(content + "+++ Version " + Global.MajorVer.ToString() + "." + Global.MinorVer.ToString() + "." + Global.RevisionVer.ToString() + " " + Global.Platform));
         Global.Log("ConnectCheck:" + url);
         WWW www = Global.POST(url, par);
+        yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
+            bErrorCancel.gameObject.SetActive(true);
+            bErrorOk.gameObject.SetActive(true);
+            tErrorPost.text = "网络错误，请重试";
+            yield break;
         }
-        yield return www;
         Global.Log("ConnectCheck return - " + www.text);
         JSONNode JsonData = JSON.Parse(www.text.Trim());
         int checkStatus = JsonData["error"].AsInt;
+        if (checkStatus != 0)
+        {
+            bErrorCancel.gameObject.SetActive(true);
+            bErrorOk.gameObject.SetActive(true);
+            tErrorPost.text = JsonData["info"];
+            yield break;
+        }
         pError.SetActive(false);
     }
 
@@ -944,6 +956,7 @@ public class Study : MonoBehaviour
 
     private void OnVideoCloseClick()
     {
+        StopCoroutine("WaitForDown");
         PlayingPlayer.Control.Stop();
         pVideo.SetActive(false);
     }
@@ -1380,7 +1393,7 @@ public class Study : MonoBehaviour
         }
         else
         {
-            StartCoroutine(WaitForDown(videoName));
+            StartCoroutine("WaitForDown", videoName);
         }
     }
 
@@ -1394,7 +1407,6 @@ public class Study : MonoBehaviour
         {
             yield return new WaitForSeconds(0.1f);
         }
-        StartPlay(videoName);
         tVideo.gameObject.SetActive(false);
         StartPlay(videoName);
     }

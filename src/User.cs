@@ -32,6 +32,7 @@ public class User : MonoBehaviour {
         // The time of day is dropped, and the slash in the format prints the culture's date
         // separator.
         tBirthday.text = Global.User.Birthday.Date.ToString("yyyy/MM/dd");
+        tCompany.text = Global.User.Company;
         tPhone.text = Global.User.Phone;
         tIntro.text = Global.User.Intro;
     }

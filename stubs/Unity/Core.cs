@@ -111,6 +111,9 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) =>
             Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName), methodName);
 
+        public Coroutine StartCoroutine(string methodName, object value) =>
+            Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, value), methodName);
+
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
 
         public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
