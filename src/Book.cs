@@ -50,52 +50,52 @@ public class Book : MonoBehaviour {
 		lstDrop.Add(new Dropdown.OptionData("免费"));
 		// Free (lexicon 3) is always offered as the first option, whatever the user is enabled
 		// for.
-		LexiconList.Add (3);
+		LexiconList.Add (Global.LEXICON_FREE);
 		if (Global.User.EnablePrimary == 1) {
 			lstDrop.Add(new Dropdown.OptionData("小学"));
-			LexiconList.Add (5);
+			LexiconList.Add (Global.LEXICON_PRIMARY);
 		} 
 		if (Global.User.EnableJunior == 1) {
 			lstDrop.Add(new Dropdown.OptionData("初中"));
-			LexiconList.Add (1);
+			LexiconList.Add (Global.LEXICON_JUNIOR);
 		} 
 		if (Global.User.EnableSenior == 1) {
 			lstDrop.Add(new Dropdown.OptionData("高中"));
-			LexiconList.Add (2);
+			LexiconList.Add (Global.LEXICON_SENIOR);
 		} 
 		if (Global.User.EnableCet4 == 1) {
 			lstDrop.Add(new Dropdown.OptionData("大学四级"));
-			LexiconList.Add (4);
+			LexiconList.Add (Global.LEXICON_CET4);
 		}
 		if (Global.User.EnableCet6 == 1 ) {
 			lstDrop.Add(new Dropdown.OptionData("大学六级"));
-			LexiconList.Add (6);
+			LexiconList.Add (Global.LEXICON_CET6);
 		}
 		if (Global.User.EnablePost == 1) {
 			lstDrop.Add(new Dropdown.OptionData("考研"));
-			LexiconList.Add (7);
+			LexiconList.Add (Global.LEXICON_POST);
 		}
 		if (Global.User.EnableIelts == 1) {
 			lstDrop.Add(new Dropdown.OptionData("雅思"));
-			LexiconList.Add (8);
+			LexiconList.Add (Global.LEXICON_IELTS);
 		}
 		if (Global.User.EnableToefl == 1) {
 			lstDrop.Add(new Dropdown.OptionData("托福"));
-			LexiconList.Add (9);
+			LexiconList.Add (Global.LEXICON_TOEFL);
 		}
 		dLexicon.ClearOptions ();
 		dLexicon.AddOptions (lstDrop);
 		dLexicon.onValueChanged.AddListener (OnLexiconChange);
 
 		// A lexicon of 0 means no book is set yet, so the screen opens on Free.
-		if (tmpLexiconId == 0)
-			tmpLexiconId = 3;
+		if (tmpLexiconId == Global.LEXICON_NONE)
+			tmpLexiconId = Global.LEXICON_FREE;
 		
 		dLexicon.value = LexiconList.IndexOf (tmpLexiconId);
 		// Setting dropdown value to the index it already holds (0) does not raise onValueChanged,
 		// so the Free list is filled by hand here. Other lexicons reach FillListBoxBook through
 		// the listener added above.
-		if (tmpLexiconId == 3)
+		if (tmpLexiconId == Global.LEXICON_FREE)
 			OnLexiconChange (0);
 		
 		nbOk.onClick.AddListener (OnOkClick);
@@ -125,64 +125,64 @@ public class Book : MonoBehaviour {
 	void OnFreeClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (3);
-		FillListBoxBook (3);
+		SelectLexicon (Global.LEXICON_FREE);
+		FillListBoxBook (Global.LEXICON_FREE);
 	}
 
 	void OnPrimaryClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (5);
-		FillListBoxBook (5);
+		SelectLexicon (Global.LEXICON_PRIMARY);
+		FillListBoxBook (Global.LEXICON_PRIMARY);
 	}
 
 	void OnJuniorClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (1);
-		FillListBoxBook (1);
+		SelectLexicon (Global.LEXICON_JUNIOR);
+		FillListBoxBook (Global.LEXICON_JUNIOR);
 	}
 
 	void OnSeniorClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (2);
-		FillListBoxBook (2);
+		SelectLexicon (Global.LEXICON_SENIOR);
+		FillListBoxBook (Global.LEXICON_SENIOR);
 	}
 
 	void OnCet4Click()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (4);
-		FillListBoxBook (4);
+		SelectLexicon (Global.LEXICON_CET4);
+		FillListBoxBook (Global.LEXICON_CET4);
 	}
 
 	void OnCet6Click()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (6);
-		FillListBoxBook (6);
+		SelectLexicon (Global.LEXICON_CET6);
+		FillListBoxBook (Global.LEXICON_CET6);
 	}
 
 	void OnToeflClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (9);
-		FillListBoxBook (9);
+		SelectLexicon (Global.LEXICON_TOEFL);
+		FillListBoxBook (Global.LEXICON_TOEFL);
 	}
 
 	void OnPostClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (7);
-		FillListBoxBook (7);
+		SelectLexicon (Global.LEXICON_POST);
+		FillListBoxBook (Global.LEXICON_POST);
 	}
 
 	void OnIeltsClick()
 	{
 		UnSelectLexicon ();
-		SelectLexicon (8);
-		FillListBoxBook (8);
+		SelectLexicon (Global.LEXICON_IELTS);
+		FillListBoxBook (Global.LEXICON_IELTS);
 	}
 	/// <summary>
 	/// The server is only contacted when the choice differs from the current book; otherwise the
@@ -265,31 +265,31 @@ public class Book : MonoBehaviour {
 	void SelectLexicon(int LexiconId)
 	{
 		tmpLexiconId = LexiconId;
-		if (LexiconId == 3) {
+		if (LexiconId == Global.LEXICON_FREE) {
 			bFree.image.overrideSprite = Resources.Load<Sprite> ("Img/book/bookfree_select");
 		}
-		if (LexiconId == 5) {
+		if (LexiconId == Global.LEXICON_PRIMARY) {
 			bPrimary.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/bookprimary_select");
 		}
-		if (LexiconId == 1) {
+		if (LexiconId == Global.LEXICON_JUNIOR) {
 			bJunior.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/bookjunior_select");
 		}
-		if (LexiconId == 2) {
+		if (LexiconId == Global.LEXICON_SENIOR) {
 			bSenior.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/booksenior_select");
 		}
-		if (LexiconId == 4) {
+		if (LexiconId == Global.LEXICON_CET4) {
 			bCet4.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/bookcet4_select");
 		}
-		if (LexiconId == 6) {
+		if (LexiconId == Global.LEXICON_CET6) {
 			bCet6.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/bookcet6_select");
 		}
-		if (LexiconId == 9) {
+		if (LexiconId == Global.LEXICON_TOEFL) {
 			bToefl.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/booktoefl_select");
 		}
-		if (LexiconId == 7) {
+		if (LexiconId == Global.LEXICON_POST) {
 			bPost.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/bookpost_select");
 		}
-		if (LexiconId == 8) {
+		if (LexiconId == Global.LEXICON_IELTS) {
 			bIelts.image.overrideSprite = Resources.Load<Sprite> ("Img/Book/bookielts_select");
 		} 
 	}
@@ -386,7 +386,7 @@ public class Book : MonoBehaviour {
 		// An id of 0 means no book is chosen yet; 30001 falls under lexicon 3, matching the Free
 		// fallback in Start.
 		if (Global.User.CurrentBookId == 0)
-			Global.User.CurrentBookId = 30001;
+			Global.User.CurrentBookId = Global.INIT_BOOK_ID;
 		//加载属于lexicon_id下的书目
 		Global.BookInfo book = Global.GetBookById (Global.User.CurrentBookId);
 		if (book.LexiconId == tmpLexiconId) {
@@ -432,11 +432,11 @@ public class Book : MonoBehaviour {
 
 		// Text children are read by position in the niBook prefab: 0 is the name, 2 the lesson
 		// count and 3 the expiry line.
-		if (book.LexiconId == 3) {
+		if (book.LexiconId == Global.LEXICON_FREE) {
 			obj.GetComponentsInChildren<Text> () [3].text = "体验课本";
 		} else {
 			
-			if (Global.User.UserGroup == 1){
+			if (Global.User.UserGroup == Global.USER_VIP){
 				obj.GetComponentsInChildren<Text> () [3].text = "您是超级用户，当前课本无期限";
 			}
 			else{

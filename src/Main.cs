@@ -350,7 +350,7 @@ private float PosFromTop = -60f;
         iHomeLessonComplete.fillAmount = AllLesson == 0 ? 0 : 1f * CompleteLesson / AllLesson;
 
         tBookExpire.text = "当前课本是体验课本，无期限";
-        if (Global.User.UserGroup == 1)
+        if (Global.User.UserGroup == Global.USER_VIP)
         {
             tBookExpire.text = "您是超级用户，当前课本无期限";
         }
