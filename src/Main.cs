@@ -338,7 +338,7 @@ private float PosFromTop = -60f;
             if (t.BookId == Global.User.CurrentBookId)
             {
                 AllLesson++;
-                if (t.StudyLoop > 0 || t.BoxId > 5)
+                if (t.StudyLoop > 0 || t.BoxId > Global.BLUEBOX)
                 {
 
                     CompleteLesson++;
@@ -393,7 +393,7 @@ private float PosFromTop = -60f;
             if (days > 0)
             {
                 tLessonTip.gameObject.SetActive(true);
-                if (tmpLessonList[0].BoxId == 6)
+                if (tmpLessonList[0].BoxId == Global.PURPLEBOX)
                 {
                     tLessonTip.text = "该课已经掌握，" + days + "天之后可以复习";
                 }
@@ -612,17 +612,17 @@ private float PosFromTop = -60f;
 
         switch (boxId)
         {
-            case 0:
-            case 1:
-            case 2:
+            case Global.INITBOX:
+            case Global.ALLBOX:
+            case Global.WHITEBOX:
                 return 0;
-            case 3:
+            case Global.YELLOWBOX:
                 return 1 - (int)ts.TotalDays;
-            case 4:
+            case Global.GREENBOX:
                 return 1 - (int)ts.TotalDays;
-            case 5:
+            case Global.BLUEBOX:
                 return 2 - (int)ts.TotalDays;
-            case 6:
+            case Global.PURPLEBOX:
                 return 3 - (int)ts.TotalDays;
 
             default:
@@ -650,24 +650,24 @@ private float PosFromTop = -60f;
         newItem.group = tgLesson;
         newItem.GetComponentsInChildren<Text>()[2].text = "学习阶段";
         ProceduralImage[] tmpP = newItem.GetComponentsInChildren<ProceduralImage>();
-        if (lesson.BoxId == 3)
+        if (lesson.BoxId == Global.YELLOWBOX)
         {
 
             tmpP[0].color = Global.YellowColor;
             tmpP[0].BorderWidth = 0;
         }
-        else if (lesson.BoxId == 4)
+        else if (lesson.BoxId == Global.GREENBOX)
         {
             tmpP[0].color = Global.GreenColor;
             tmpP[0].BorderWidth = 0;
         }
-        else if (lesson.BoxId == 5)
+        else if (lesson.BoxId == Global.BLUEBOX)
         {
 
             tmpP[0].color = Global.BlueColor;
             tmpP[0].BorderWidth = 0;
         }
-        else if (lesson.BoxId == 6)
+        else if (lesson.BoxId == Global.PURPLEBOX)
         {
 
             tmpP[0].color = Global.PurpleColor;
@@ -718,13 +718,13 @@ private float PosFromTop = -60f;
         ntBlue.color = Global.GrayColor;
         ntPurple.color = Global.GrayColor;
 
-        if (tmpLessonList[id].BoxId == 3)
+        if (tmpLessonList[id].BoxId == Global.YELLOWBOX)
         {
             ilYellow.color = Global.YellowColor;
             ntYellow.color = Global.YellowColor;
             iYellow.overrideSprite = Resources.Load<Sprite>("ui/Yellow");
         }
-        else if (tmpLessonList[id].BoxId == 4)
+        else if (tmpLessonList[id].BoxId == Global.GREENBOX)
         {
             ilYellow.color = Global.YellowColor;
             ntYellow.color = Global.YellowColor;
@@ -733,7 +733,7 @@ private float PosFromTop = -60f;
             ntGreen.color = Global.GreenColor;
             iGreen.overrideSprite = Resources.Load<Sprite>("ui/Green");
         }
-        else if (tmpLessonList[id].BoxId == 5)
+        else if (tmpLessonList[id].BoxId == Global.BLUEBOX)
         {
             ilYellow.color = Global.YellowColor;
             ntYellow.color = Global.YellowColor;
@@ -745,7 +745,7 @@ private float PosFromTop = -60f;
             ntBlue.color = Global.BlueColor;
             iBlue.overrideSprite = Resources.Load<Sprite>("ui/Blue");
         }
-        else if (tmpLessonList[id].BoxId == 6)
+        else if (tmpLessonList[id].BoxId == Global.PURPLEBOX)
         {
             ilYellow.color = Global.YellowColor;
             ntYellow.color = Global.YellowColor;
@@ -851,7 +851,7 @@ private float PosFromTop = -60f;
         else
         {
             tLessonTip.gameObject.SetActive(true);
-            if (tmpLessonList[id].BoxId == 6)
+            if (tmpLessonList[id].BoxId == Global.PURPLEBOX)
             {
                 tLessonTip.text = "该课已经掌握，" + days + "天之后可以复习";
             }

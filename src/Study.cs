@@ -621,25 +621,25 @@ public class Study : MonoBehaviour
     {
         // Box steps run 0-2 → 3 → 4 → 5 → 6. After 6 it returns to 3 and counts one more study
         // loop. Any other value is left unchanged.
-        if (currentLesson.BoxId == 0 || currentLesson.BoxId == 1 || currentLesson.BoxId == 2)
+        if (currentLesson.BoxId == Global.INITBOX || currentLesson.BoxId == Global.ALLBOX || currentLesson.BoxId == Global.WHITEBOX)
         {
-            currentLesson.BoxId = 3;
+            currentLesson.BoxId = Global.YELLOWBOX;
         }
-        else if (currentLesson.BoxId == 3)
+        else if (currentLesson.BoxId == Global.YELLOWBOX)
         {
-            currentLesson.BoxId = 4;
+            currentLesson.BoxId = Global.GREENBOX;
         }
-        else if (currentLesson.BoxId == 4)
+        else if (currentLesson.BoxId == Global.GREENBOX)
         {
-            currentLesson.BoxId = 5;
+            currentLesson.BoxId = Global.BLUEBOX;
         }
-        else if (currentLesson.BoxId == 5)
+        else if (currentLesson.BoxId == Global.BLUEBOX)
         {
-            currentLesson.BoxId = 6;
+            currentLesson.BoxId = Global.PURPLEBOX;
         }
-        else if (currentLesson.BoxId == 6)
+        else if (currentLesson.BoxId == Global.PURPLEBOX)
         {
-            currentLesson.BoxId = 3;
+            currentLesson.BoxId = Global.YELLOWBOX;
             ++currentLesson.StudyLoop;
         }
         EndTime = Time.time;
@@ -1137,7 +1137,7 @@ public class Study : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (StudyStatus == 1)
+        if (StudyStatus == STUDY_STATUS_BLANK)
         {
             if (Input.inputString != "")
             {
