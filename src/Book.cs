@@ -363,7 +363,7 @@ public class Book : MonoBehaviour {
 	/// <summary>
 	/// Returns 1 if the id is in the current list and 0 if it is not, rather than a bool.
 	/// </summary>
-	int ExistInBooKList(int book_id)
+	int ExistInBookList(int book_id)
 	{
 		foreach (Global.BookInfo book in tmpBookList) {
 			if (book.BookId == book_id)
@@ -443,12 +443,12 @@ public class Book : MonoBehaviour {
 				obj.GetComponentsInChildren<Text> () [3].text = Global.User.GetBookPer(book.BookId).ExpireDate.ToString("yyyy-MM-dd") + "到期   还有" + Global.User.GetBookPer(book.BookId).RemainDay.ToString ()+ "天";
 			}
 		}
-		int it = 0;
+		int lessonCount = 0;
 		foreach (Global.LessonInfo less in Global.LessonList) {
 			if (book.BookId == less.BookId)
-				it++;
+				lessonCount++;
 		}
-		obj.GetComponentsInChildren<Text>()[2].text = "总计"+ it.ToString()+"课";
+		obj.GetComponentsInChildren<Text>()[2].text = "总计"+ lessonCount.ToString()+"课";
 		obj.GetComponent<RectTransform> ().position = new Vector3(0,index * -279f, 0);
 		obj.GetComponent<RectTransform> ().localScale = new Vector3(1f,1f,1f);
 		// Passing false keeps the local position and scale set above instead of recomputing them
@@ -553,33 +553,33 @@ public class Book : MonoBehaviour {
 	/// </summary>
 	void AddPointItem(int index, Global.KnowledgeInfo point)
 	{
-		String matnr = "";
-		List<String> lstMatnr = point.GetPointName (0);
-		if (lstMatnr.Count == 1)
-			matnr = lstMatnr [0];
-		if (lstMatnr.Count == 2)
-			matnr = lstMatnr [0] + Global.GetSep (1, 0) + lstMatnr [1];
-		if (lstMatnr.Count == 3)
-			matnr = lstMatnr [0] + Global.GetSep (1, 0) + lstMatnr [1] + Global.GetSep (2, 0) + lstMatnr [2];
-		if (lstMatnr.Count >= 4)
-			matnr = lstMatnr [0] + Global.GetSep (1, 0) + lstMatnr [1] + Global.GetSep (2, 0) + lstMatnr [2] + Global.GetSep (3, 0) + lstMatnr [3];
+		String pointName = "";
+		List<String> lstPointName = point.GetPointName (0);
+		if (lstPointName.Count == 1)
+			pointName = lstPointName [0];
+		if (lstPointName.Count == 2)
+			pointName = lstPointName [0] + Global.GetSep (1, 0) + lstPointName [1];
+		if (lstPointName.Count == 3)
+			pointName = lstPointName [0] + Global.GetSep (1, 0) + lstPointName [1] + Global.GetSep (2, 0) + lstPointName [2];
+		if (lstPointName.Count >= 4)
+			pointName = lstPointName [0] + Global.GetSep (1, 0) + lstPointName [1] + Global.GetSep (2, 0) + lstPointName [2] + Global.GetSep (3, 0) + lstPointName [3];
 
 		// Points that differ in SubId or ClassId can still yield the same text, so duplicates are
 		// also dropped by the text itself. tmpContentList is cleared before each outline is built.
 		foreach (String m in tmpContentList) {
-			if (matnr == m) {
+			if (pointName == m) {
 				Debug.Log("#### tmpContent has added!");
 				return;
 			}
 		}
 
-		tmpContentList.Add (matnr);
+		tmpContentList.Add (pointName);
 		//实例化item
 		GameObject obj = Instantiate(Resources.Load<GameObject> ("niLessonPoint"));
 		//命名
 		obj.name = "point" + index.ToString ();
 		//设置子栏目的信息
-		obj.GetComponentsInChildren<Text>()[0].text = matnr;
+		obj.GetComponentsInChildren<Text>()[0].text = pointName;
 		Debug.Log ("#### AddPointItem " + obj.name);
 		obj.GetComponent<RectTransform> ().SetParent (nvPoint.transform.GetComponent<RectTransform> (), false);
 		obj.GetComponent<RectTransform> ().localScale = new Vector3(1f,1f,1f);

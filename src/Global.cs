@@ -42,7 +42,7 @@ public class Global
 	public const int CLIENT_TYPE_IPHONE = 3;
 	public const int CLIENT_TYPE_IPAD = 4;
 	public const int CLIENT_TYPE_EDITOR = 99;
-	public static int ClinetType = 0;
+	public static int ClientType = 0;
 	//普通用户和VIP用户
 	public const int USER_VIP = 1;
 	public const int USER_NORMAL = 3;
@@ -525,8 +525,8 @@ public class Global
 	}
 	
 	public static bool IsLetter(string input){
-		Regex barcode = new Regex(@"^[A-Za-z]+$");
-		return barcode.IsMatch(input);
+		Regex letters = new Regex(@"^[A-Za-z]+$");
+		return letters.IsMatch(input);
 	}
 	
 	/// <summary>

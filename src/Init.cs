@@ -11,7 +11,7 @@ public class Init : MonoBehaviour {
 		
 		Global.DebugMode = 0;
 		
-		Global.ClinetType = Global.CLIENT_TYPE_ANDROID;
+		Global.ClientType = Global.CLIENT_TYPE_ANDROID;
 		Global.Platform = Global.PLATFORM_ANDROID;
 		
 		//模拟器情况

@@ -159,7 +159,7 @@ public class Main : MonoBehaviour
     /***********************************************发音管理*************************/
     public AudioSource aEnd;
 
-private string type = "easeOutQuint";
+private string easeType = "easeOutQuint";
 private float animaTime = 0.9f;
 
 private float PosFromTop = -60f;
@@ -572,8 +572,8 @@ private float PosFromTop = -60f;
 
         //设置当前页为目标页
         Global.CurMenuId = ToId;
-        iTween.ValueTo(FromObj.GetComponent<RectTransform>().gameObject, iTween.Hash("from", new Vector2(0, PosFromTop), "to", new Vector2(-1000, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", FromS, "easetype", type));
-        iTween.ValueTo(ToObj.GetComponent<RectTransform>().gameObject, iTween.Hash("from", new Vector2(1000, PosFromTop), "to", new Vector2(0, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", ToS, "easetype", type));
+        iTween.ValueTo(FromObj.GetComponent<RectTransform>().gameObject, iTween.Hash("from", new Vector2(0, PosFromTop), "to", new Vector2(-1000, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", FromS, "easetype", easeType));
+        iTween.ValueTo(ToObj.GetComponent<RectTransform>().gameObject, iTween.Hash("from", new Vector2(1000, PosFromTop), "to", new Vector2(0, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", ToS, "easetype", easeType));
     }
 
     public void HomeMove(Vector2 position)
@@ -649,29 +649,29 @@ private float PosFromTop = -60f;
 
         newItem.group = tgLesson;
         newItem.GetComponentsInChildren<Text>()[2].text = "学习阶段";
-        ProceduralImage[] tmpP = newItem.GetComponentsInChildren<ProceduralImage>();
+        ProceduralImage[] tmpImages = newItem.GetComponentsInChildren<ProceduralImage>();
         if (lesson.BoxId == Global.YELLOWBOX)
         {
 
-            tmpP[0].color = Global.YellowColor;
-            tmpP[0].BorderWidth = 0;
+            tmpImages[0].color = Global.YellowColor;
+            tmpImages[0].BorderWidth = 0;
         }
         else if (lesson.BoxId == Global.GREENBOX)
         {
-            tmpP[0].color = Global.GreenColor;
-            tmpP[0].BorderWidth = 0;
+            tmpImages[0].color = Global.GreenColor;
+            tmpImages[0].BorderWidth = 0;
         }
         else if (lesson.BoxId == Global.BLUEBOX)
         {
 
-            tmpP[0].color = Global.BlueColor;
-            tmpP[0].BorderWidth = 0;
+            tmpImages[0].color = Global.BlueColor;
+            tmpImages[0].BorderWidth = 0;
         }
         else if (lesson.BoxId == Global.PURPLEBOX)
         {
 
-            tmpP[0].color = Global.PurpleColor;
-            tmpP[0].BorderWidth = 0;
+            tmpImages[0].color = Global.PurpleColor;
+            tmpImages[0].BorderWidth = 0;
             newItem.GetComponentsInChildren<Text>()[2].text = "已掌握";
         }
 

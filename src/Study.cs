@@ -86,9 +86,9 @@ public class Study : MonoBehaviour
     {
         AndroidNativeAudio.makePool(16);
         KeySoundFileId = AndroidNativeAudio.load("KeyDown.mp3");
-        float tmpRadio = 0.5625f;
+        float tmpRatio = 0.5625f;
         float tmpSize = 1.34f;
-        float tmpScale = Screen.width / (1f * Screen.height * tmpRadio) * tmpSize;
+        float tmpScale = Screen.width / (1f * Screen.height * tmpRatio) * tmpSize;
         Debug.Log("tmpS " + tmpSize.ToString() + "fscale " + tmpScale.ToString() + " Width " + Screen.width.ToString() + " Height " + Screen.height.ToString());
         Vector3 v3 = new Vector3(tmpScale, tmpScale, 1.0f);
         pBoard.GetComponent<RectTransform>().localScale = v3;
@@ -398,9 +398,9 @@ public class Study : MonoBehaviour
                 StudyStatus = STUDY_STATUS_BLANK;
                 // Each side of the blank randomly gets a single or a double marker, roughly half
                 // the time each.
-                float sss = UnityEngine.Random.Range(0f, 2f);
-                Debug.Log("####WordSort.GetCurrent()  " + sss.ToString());
-                if (sss > 1)
+                float randomValue = UnityEngine.Random.Range(0f, 2f);
+                Debug.Log("####WordSort.GetCurrent()  " + randomValue.ToString());
+                if (randomValue > 1)
                 {
                     fillLeft = "**[";
                     fillCharLeft = "__";
@@ -410,9 +410,9 @@ public class Study : MonoBehaviour
                     fillLeft = "*[";
                     fillCharLeft = "_";
                 }
-                sss = UnityEngine.Random.Range(0f, 2f);
-                Debug.Log("####WordSort.GetCurrent()  " + sss.ToString());
-                if (sss > 1)
+                randomValue = UnityEngine.Random.Range(0f, 2f);
+                Debug.Log("####WordSort.GetCurrent()  " + randomValue.ToString());
+                if (randomValue > 1)
                 {
                     fillRight = "]**";
                     fillCharRight = "__";
@@ -963,7 +963,7 @@ public class Study : MonoBehaviour
 
 
     private float animaTime = 0.5f;
-    private string type = "easeOutQuint";
+    private string easeType = "easeOutQuint";
     /// <summary>
     /// Fades the Next button in after the delay. A negative delay leaves it hidden. Its colors are
     /// set transparent first, so it appears only through the tween.
@@ -975,15 +975,15 @@ public class Study : MonoBehaviour
             yield break;
         }
         yield return new WaitForSeconds(second);
-        type = "easeInQuad";
+        easeType = "easeInQuad";
         bNext.GetComponentsInChildren<Text>()[0].color = new Color(1, 1, 1, 0.0f);
         bNext.GetComponentsInChildren<Image>()[0].color = new Color(1, 1, 1, 0f);
         bNext.GetComponentsInChildren<Image>()[1].color = new Color(64.0f / 255, 191.0f / 255, 1f, 0.0f);
         bNext.gameObject.SetActive(true);
         iTween.ValueTo(bNext.gameObject, iTween.Hash("from", new Color(1, 1, 1, 0.0f), "to", new Color(1, 1, 1, 1), "time", animaTime, "onupdatetarget", this.gameObject,
-                "onupdate", "ButtonBakTextFadeIn", "easetype", type));
+                "onupdate", "ButtonBakTextFadeIn", "easetype", easeType));
         iTween.ValueTo(bNext.gameObject, iTween.Hash("from", new Color(64.0f / 255, 191.0f / 255, 1f, 0.0f), "to", new Color(64.0f / 255, 191.0f / 255, 1f, 1f), "time", animaTime, "onupdatetarget", this.gameObject,
-                "onupdate", "ButtonFadeIn", "easetype", type));
+                "onupdate", "ButtonFadeIn", "easetype", easeType));
     }
 
     //底 纯色不透明度的接口
@@ -1202,21 +1202,21 @@ public class Study : MonoBehaviour
     /// </summary>
     private System.Collections.Generic.List<string> GetVideoName(Global.KnowledgeInfo point)
     {
-        List<string> _VideoNameList = new List<string>();
+        List<string> videoNameList = new List<string>();
         string videoId = GetVideoId(point);
         Debug.Log("####getvideoNameId   " + videoId);
         if (videoId == "")
         {
-            return _VideoNameList;
+            return videoNameList;
         }
         foreach (string name in Global.VideoList)
         {
             if (name.Substring(0, 11) == videoId)
             {
-                _VideoNameList.Add(name);
+                videoNameList.Add(name);
             }
         }
-        return _VideoNameList;
+        return videoNameList;
     }
     /// <summary>
     /// Builds an 11-digit id from SubId padded to 5 digits and ClassId padded to 6. If no video
@@ -1423,11 +1423,11 @@ public class Study : MonoBehaviour
     private float EndTime = 0;
     private string mediaFile="";
     /// <summary>
-    /// ki is a lowercase ASCII code (97 to 122) or 8 for backspace.
+    /// key is a lowercase ASCII code (97 to 122) or 8 for backspace.
     /// </summary>
-    private void OnClick(int ki)
+    private void OnClick(int key)
     {
-        if (ki > 96 && ki < 123)
+        if (key > 96 && key < 123)
         {
             int i = 0;
             AndroidNativeAudio.play(KeySoundFileId);
@@ -1441,7 +1441,7 @@ public class Study : MonoBehaviour
                     i++;
                     if (i == 1)
                     {
-                        fillContent = fillContent.Substring(0, currentIndexOfSen) + ((char)ki).ToString() + fillContent.Substring(currentIndexOfSen + 1, fillContent.Length - currentIndexOfSen - 1);
+                        fillContent = fillContent.Substring(0, currentIndexOfSen) + ((char)key).ToString() + fillContent.Substring(currentIndexOfSen + 1, fillContent.Length - currentIndexOfSen - 1);
                         tContent.text = fillContent.Replace("_", "<color='#FFFFFF'>_</color>").Replace("*", "<color='#FFFFFF'>*</color>");
                     }
                 }
@@ -1505,7 +1505,7 @@ public class Study : MonoBehaviour
                 }
             }
         }
-        else if (ki == 8)
+        else if (key == 8)
         {
             AndroidNativeAudio.play(KeySoundFileId);
             // Scanning from the end, the first position that differs from the masked template is
