@@ -118,7 +118,7 @@ public class Book : MonoBehaviour {
 	{
 		// LexiconList is filled in the same order as the dropdown options, so an option index maps
 		// straight to its lexicon id.
-		tmpLexiconId = LexiconList.ToArray () [index];
+		tmpLexiconId = LexiconList [index];
 		FillListBoxBook (tmpLexiconId);
 	}
 
@@ -408,8 +408,7 @@ public class Book : MonoBehaviour {
 		// The first listed book is the default choice, so pressing OK without tapping a book picks
 		// it. An empty list keeps the previous tmpBookId.
 		if (tmpBookList.Count > 0) {
-			Global.BookInfo book2 = tmpBookList [0];
-			this.tmpBookId = book2.BookId;
+			tmpBookId = tmpBookList [0].BookId;
 		}
 		Global.Log ("lexicon: " + tmpLexiconId.ToString () + "  bookId:" + tmpBookId.ToString());
 	}

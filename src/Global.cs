@@ -688,8 +688,7 @@ public class Global
 	{
 		using(AndroidJavaClass clz = new AndroidJavaClass("android.os.Build$VERSION"))
 		{
-			int sdkInt = clz.GetStatic<int>("SDK_INT");
-			return sdkInt;
+			return clz.GetStatic<int>("SDK_INT");
 		}
 	}
 	//log

@@ -572,8 +572,8 @@ private float PosFromTop = -60f;
 
         //设置当前页为目标页
         Global.CurMenuId = ToId;
-        iTween.ValueTo(FromObj.GetComponent<RectTransform>().gameObject, iTween.Hash("from", new Vector2(0, PosFromTop), "to", new Vector2(-1000, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", FromS, "easetype", easeType));
-        iTween.ValueTo(ToObj.GetComponent<RectTransform>().gameObject, iTween.Hash("from", new Vector2(1000, PosFromTop), "to", new Vector2(0, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", ToS, "easetype", easeType));
+        iTween.ValueTo(FromObj, iTween.Hash("from", new Vector2(0, PosFromTop), "to", new Vector2(-1000, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", FromS, "easetype", easeType));
+        iTween.ValueTo(ToObj, iTween.Hash("from", new Vector2(1000, PosFromTop), "to", new Vector2(0, PosFromTop), "time", animaTime, "onupdatetarget", gameObject, "onupdate", ToS, "easetype", easeType));
     }
 
     public void HomeMove(Vector2 position)
@@ -1048,7 +1048,7 @@ private float PosFromTop = -60f;
         else
         {
             PointListHeight += newItem.GetComponentsInChildren<Text>()[0].preferredHeight + 26;
-            newItem.GetComponentsInChildren<Text>()[0].rectTransform.localPosition = new Vector2(newItem.GetComponentsInChildren<Text>()[0].rectTransform.localPosition.x, -20); ;
+            newItem.GetComponentsInChildren<Text>()[0].rectTransform.localPosition = new Vector2(newItem.GetComponentsInChildren<Text>()[0].rectTransform.localPosition.x, -20);
         }
     }
 
@@ -1185,8 +1185,7 @@ private float PosFromTop = -60f;
     private void OnRetPwdOkClick()
     {
         var Reg = new System.Text.RegularExpressions.Regex("^(?=.*[A-Z])(?=.*[a-z])(?=.*\\d)[A-Za-z\\d]{8,}$");
-        var b = Reg.IsMatch(iRetPwdNew.text);
-        if (!b)
+        if (!Reg.IsMatch(iRetPwdNew.text))
         {
             tRetPwdInfo.text = "密码最小8位，需同时包含大小写字母和数字，不能包含其他字符";
             tRetPwdInfo.gameObject.SetActive(true);

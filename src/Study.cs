@@ -90,8 +90,7 @@ public class Study : MonoBehaviour
         float tmpSize = 1.34f;
         float tmpScale = Screen.width / (1f * Screen.height * tmpRatio) * tmpSize;
         Debug.Log("tmpS " + tmpSize.ToString() + "fscale " + tmpScale.ToString() + " Width " + Screen.width.ToString() + " Height " + Screen.height.ToString());
-        Vector3 v3 = new Vector3(tmpScale, tmpScale, 1.0f);
-        pBoard.GetComponent<RectTransform>().localScale = v3;
+        pBoard.GetComponent<RectTransform>().localScale = new Vector3(tmpScale, tmpScale, 1.0f);
         pScore.SetActive(false);
 
         // The lesson is matched by id against the user's current lesson; if several match, the
@@ -368,7 +367,7 @@ public class Study : MonoBehaviour
     {
         tProgress.text = "总进度  " + WordSort.GetComplete().ToString() + "/" + WordSort.GetQuestionNum().ToString();
         // The bar fills with the fraction of questions completed; for example, 3 of 12 gives 0.25.
-        iProgress.fillAmount = ((float)WordSort.GetComplete() / WordSort.GetQuestionNum()) * 1.0f;
+        iProgress.fillAmount = (float)WordSort.GetComplete() / WordSort.GetQuestionNum();
         tScoreTotal.text = "本题出现第" + tmpTime.ToString() + "次";
         tScoreRight.text = "正确次数 " + tmpRight.ToString();
         tScoreWrong.text = "错误次数 " + tmpWrong.ToString();
@@ -644,7 +643,7 @@ public class Study : MonoBehaviour
         }
         EndTime = Time.time;
         // Time spent since the start tip was accepted, rounded down to whole seconds.
-        Global.User.ValidSecToday = Convert.ToInt32(Math.Floor((double)(EndTime - StartTime)));
+        Global.User.ValidSecToday = Convert.ToInt32(Math.Floor(EndTime - StartTime));
         Global.User.ClickTimesToday = Global.User.WrongClickToday + Global.User.RightClickToday;
         WWW www = Global.SaveLessonRecord(currentLesson);
         yield return www;
@@ -895,8 +894,7 @@ public class Study : MonoBehaviour
         }
         Global.Log("ConnectCheck return - " + www.text);
         JSONNode JsonData = JSON.Parse(www.text.Trim());
-        int checkStatus = JsonData["error"].AsInt;
-        if (checkStatus != 0)
+        if (JsonData["error"].AsInt != 0)
         {
             bErrorCancel.gameObject.SetActive(true);
             bErrorOk.gameObject.SetActive(true);
@@ -1200,7 +1198,7 @@ public class Study : MonoBehaviour
     /// Returns every video whose first 11 characters equal the resolved id. It returns an empty
     /// list when no id resolves. Video names must be at least 11 characters long.
     /// </summary>
-    private System.Collections.Generic.List<string> GetVideoName(Global.KnowledgeInfo point)
+    private List<string> GetVideoName(Global.KnowledgeInfo point)
     {
         List<string> videoNameList = new List<string>();
         string videoId = GetVideoId(point);

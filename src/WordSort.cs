@@ -123,18 +123,13 @@ public class WordSort
             Global.Log("question id:" + t.QuestionId.ToString());
             tmpQuestionList.Add(t);
         }
-        List<int> testlist = new List<int>();
-        foreach (Global.TinyQuestionInfo q in currentLesson.QuestionList)
-        {
-            testlist.Add(q.QuestionId);
-        }
         System.Random r = new System.Random();
         QuestionQueue = new List<int>();
-        foreach (int id in testlist)
+        foreach (Global.TinyQuestionInfo q in currentLesson.QuestionList)
         {
             // Inserting each id at a random slot from 0 to Count gives an even shuffle; the third
             // id lands in one of three slots.
-            QuestionQueue.Insert(r.Next(QuestionQueue.Count + 1), id);
+            QuestionQueue.Insert(r.Next(QuestionQueue.Count + 1), q.QuestionId);
         }
         return 0;
 
